@@ -1,0 +1,9 @@
+namespace ObviRix.Printer
+{
+    /// <summary>
+    /// App.xaml 的交互逻辑
+    /// </summary>
+    public partial class App
+    {
+    }
+}
