@@ -90,7 +90,7 @@ namespace ObviRix.Printer
         {
             if (string.IsNullOrEmpty(txtBillTemp.Text))
             {
-                MessageBox.Show("门票模板不能为空");
+                MessageBox.Show("小票模板不能为空");
             }
             else
             {
@@ -117,7 +117,7 @@ namespace ObviRix.Printer
             }
             else if (string.IsNullOrEmpty(txtBillTemp.Text))
             {
-                MessageBox.Show("门票模板不能为空");
+                MessageBox.Show("小票模板不能为空");
             }
             else
             {
@@ -201,11 +201,10 @@ namespace ObviRix.Printer
             dtDetail.Columns.Add("GOODSPRICE");
             dtDetail.Columns.Add("GOODSCOUNT");
             dtDetail.Columns.Add("PAYSUM");
-            // Ten rows, codes 100001 to 1000010, since the counter is appended as text rather than
-            // added as a number.
+            // Ten rows, codes 100001 to 100010.
             for (int i = 1; i < 11; i++)
             {
-                dtDetail.Rows.Add("10000"+i, "测试商品" + i, 10.00M, 5, 50.00M);
+                dtDetail.Rows.Add((100000 + i).ToString(), "测试商品" + i, 10.00M, 5, 50.00M);
             }
             DataSet ds = new DataSet();
             ds.Tables.Add(dtDetail);
