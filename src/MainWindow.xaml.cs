@@ -138,8 +138,8 @@ namespace ObviRix.Printer
         }
         #region 模拟门票数据
         /// <summary>
-        /// Always returns true in Item1; a QR or file error throws out of this method instead of
-        /// returning false.
+        /// Item1 is false when the QR image cannot be encoded or saved, so the click handlers show
+        /// the error instead of the exception escaping them.
         /// </summary>
         private Tuple<bool, Dictionary<string, object>, DataSet> CreateTicketData()
         {
@@ -163,26 +163,33 @@ namespace ObviRix.Printer
             qrEncoder.QRCodeErrorCorrect = QRCodeEncoder.ERROR_CORRECTION.M;
             // The encoded text matches the "barcode" parameter value so the QR image and the
             // printed number agree.
-            using (System.Drawing.Image imgBarcode = qrEncoder.Encode("ET2018000000000000001"))
+            try
             {
-                //图片保存到文件设置
-                if (!Directory.Exists(Path.Combine(Directory.GetCurrentDirectory(), "BarCode")))
+                using (System.Drawing.Image imgBarcode = qrEncoder.Encode("ET2018000000000000001"))
                 {
-                    Directory.CreateDirectory(Path.Combine(Directory.GetCurrentDirectory(), "BarCode"));
+                    //图片保存到文件设置
+                    if (!Directory.Exists(Path.Combine(Directory.GetCurrentDirectory(), "BarCode")))
+                    {
+                        Directory.CreateDirectory(Path.Combine(Directory.GetCurrentDirectory(), "BarCode"));
+                    }
+                    // The name comes from the current time to the millisecond, e.g.
+                    // 20181111093005123.jpg; two calls in the same millisecond reuse a name, and
+                    // OpenOrCreate then writes over the existing file without truncating it first.
+                    string strImgName = DateTime.Now.ToString("yyyyMMddHHmmssfff").ToString() + ".jpg";
+                    string strImgPath = Path.Combine(Directory.GetCurrentDirectory(), "BarCode", strImgName);
+                    //保存到文件
+                    using (FileStream stream = new FileStream(strImgPath, FileMode.OpenOrCreate, FileAccess.Write))
+                    {
+                        imgBarcode.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    }
+                    // The single row's byte[] is what the template reads from the dtBarcode table; the
+                    // JPEG file written above is only a side copy on disk.
+                    dtBarcode.Rows.Add(ImageToBytes(imgBarcode, System.Drawing.Imaging.ImageFormat.Jpeg));
                 }
-                // The name comes from the current time to the millisecond, e.g.
-                // 20181111093005123.jpg; two calls in the same millisecond reuse a name, and
-                // OpenOrCreate then writes over the existing file without truncating it first.
-                string strImgName = DateTime.Now.ToString("yyyyMMddHHmmssfff").ToString() + ".jpg";
-                string strImgPath = Path.Combine(Directory.GetCurrentDirectory(), "BarCode", strImgName);
-                //保存到文件
-                using (FileStream stream = new FileStream(strImgPath, FileMode.OpenOrCreate, FileAccess.Write))
-                {
-                    imgBarcode.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
-                }
-                // The single row's byte[] is what the template reads from the dtBarcode table; the
-                // JPEG file written above is only a side copy on disk.
-                dtBarcode.Rows.Add(ImageToBytes(imgBarcode, System.Drawing.Imaging.ImageFormat.Jpeg));
+            }
+            catch (Exception)
+            {
+                return new Tuple<bool, Dictionary<string, object>, DataSet>(false, null, null);
             }
             return new Tuple<bool, Dictionary<string, object>, DataSet>(true, dicParam, ds);
         }
