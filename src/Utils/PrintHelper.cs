@@ -1,6 +1,5 @@
 using FastReport;
 using FastReport.Data;
-using FastReport.Export.Pdf;
 using FastReport.Utils;
 using System;
 using System.Collections.Generic;

@@ -133,11 +133,3 @@ namespace FastReport.Utils
         public bool ShowProgress { get; set; } = true;
     }
 }
-
-namespace FastReport.Export.Pdf
-{
-    // Only so that PrintHelper's using of this namespace compiles; nothing here exports a PDF.
-    internal static class NamespaceHolder
-    {
-    }
-}
