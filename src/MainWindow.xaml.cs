@@ -175,7 +175,7 @@ namespace ObviRix.Printer
                     // The name comes from the current time to the millisecond, e.g.
                     // 20181111093005123.jpg; two calls in the same millisecond reuse a name, and
                     // OpenOrCreate then writes over the existing file without truncating it first.
-                    string strImgName = DateTime.Now.ToString("yyyyMMddHHmmssfff").ToString() + ".jpg";
+                    string strImgName = DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".jpg";
                     string strImgPath = Path.Combine(Directory.GetCurrentDirectory(), "BarCode", strImgName);
                     //保存到文件
                     using (FileStream stream = new FileStream(strImgPath, FileMode.OpenOrCreate, FileAccess.Write))
