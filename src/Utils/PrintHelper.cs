@@ -25,16 +25,16 @@ namespace ObviRix.Printer.Utils
         /// <returns>Item1:是否打印成功,Item2:消息</returns>
         public static Tuple<bool, string> Print(string printerName, string frxPath, Dictionary<string, object> dicParam, DataSet dsDataSource,int printNum=1)
         {
-            bool bDesignRes = false;
+            bool bPrintRes = false;
             string strMsg = "";
-            Report reportDesign = new Report();
+            Report reportPrint = new Report();
             try
             {
                 //加载模板
-                reportDesign.Load(frxPath);
+                reportPrint.Load(frxPath);
                 // Two-pass preparation lets the report know its total page layout before output,
                 // so a page break does not repeat the barcode band on reprint.
-                reportDesign.DoublePass=true;//解决二次打印的时候，出现分页情况导致条码打印2份
+                reportPrint.DoublePass=true;//解决二次打印的时候，出现分页情况导致条码打印2份
                 //加载参数
                 if (dicParam != null && dicParam.Count > 0)
                 {
@@ -42,16 +42,16 @@ namespace ObviRix.Printer.Utils
                     {
                         // Parameters are set after Load, since loading the template replaces the
                         // report's parameter collection.
-                        reportDesign.SetParameterValue(item.Key, item.Value);
+                        reportPrint.SetParameterValue(item.Key, item.Value);
                     }
                 }
                 //加载数据源
                 if (dsDataSource != null && dsDataSource.Tables.Count > 0)
                 {
                     //注册数据
-                    reportDesign.RegisterData(dsDataSource);
+                    reportPrint.RegisterData(dsDataSource);
                     //生成数据源
-                    foreach (DataSourceBase source in reportDesign.Dictionary.DataSources)
+                    foreach (DataSourceBase source in reportPrint.Dictionary.DataSources)
                     {
                         source.Enabled = true;
                     }
@@ -59,11 +59,11 @@ namespace ObviRix.Printer.Utils
 
                 //这里进行设置属性
                 //是否显示打印对话框
-                reportDesign.PrintSettings.ShowDialog = false;
+                reportPrint.PrintSettings.ShowDialog = false;
                 //设置打印设备
-                reportDesign.PrintSettings.Printer = printerName;
+                reportPrint.PrintSettings.Printer = printerName;
                 //设置打印模式
-                reportDesign.PrintSettings.PrintMode = PrintMode.Split;
+                reportPrint.PrintSettings.PrintMode = PrintMode.Split;
 
                 //隐藏进度条设置
                 EnvironmentSettings environmentSettings = new EnvironmentSettings();
@@ -72,21 +72,21 @@ namespace ObviRix.Printer.Utils
                 //打印，可以设置打印多次
                 for (int i = 0; i < printNum; i++)
                 {
-                    reportDesign.Print();
+                    reportPrint.Print();
                 }
-                bDesignRes = true;
+                bPrintRes = true;
                 strMsg = "打印成功";
             }
             catch (Exception ex)
             {
-                bDesignRes = false;
+                bPrintRes = false;
                 strMsg = ex.Message;
             }
             finally
             {
-                reportDesign.Dispose();
+                reportPrint.Dispose();
             }
-            return new Tuple<bool, string>(bDesignRes, strMsg);
+            return new Tuple<bool, string>(bPrintRes, strMsg);
         }
         /// <summary>
         /// 设计
